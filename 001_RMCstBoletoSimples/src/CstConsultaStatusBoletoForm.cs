@@ -1,0 +1,8 @@
+using RM.Lib.WinForms;
+
+namespace RM.Cst.BoletoSimples
+{
+  public partial class CstConsultaStatusBoletoForm : RMSFormParamsProc
+  {
+  }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+using System.ServiceModel;
+using RM.Cst.BoletoSimples;
+using RM.Lib;
+
+namespace RM.Cst.BoletoSimples
+{
+    [ServiceContract(Namespace = "http://www.valrelin.com.br/RM/")]
+    public interface ICstRemessaBoletoSimplesServer : IRMSServer, IDisposable
+    {
+        [OperationContract]
+        void SincronizarBoleto(List<object[]> listaBoletoss, string codUsuario);
+    }
+}
