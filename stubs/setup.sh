@@ -3,7 +3,7 @@
 # (role rm, password rm) created anew with RM's host tables (stubs/rm.sql) and the customization's (004).
 set -e
 cd "$(dirname "$0")/.."
-command -v mono >/dev/null && command -v xvfb-run >/dev/null && command -v psql >/dev/null || {
+command -v mono >/dev/null && command -v xvfb-run >/dev/null && command -v xauth >/dev/null && command -v pg_ctlcluster >/dev/null || {
   apt-get update
   DEBIAN_FRONTEND=noninteractive apt-get install -y --no-install-recommends mono-complete xvfb xauth postgresql
 }

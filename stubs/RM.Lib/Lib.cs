@@ -101,7 +101,7 @@ namespace RM.Lib
         public static RMSContext Context { get; } = new RMSContext();
     }
 
-    /// <summary>Cria, no próprio processo, a classe de um nome entre os assemblies RM.* ao lado do programa.</summary>
+    /// <summary>Cria, no próprio processo, a classe de um nome entre os assemblies RM.* ao lado deste.</summary>
     public static class RMSBroker
     {
         private static bool loaded;
@@ -125,7 +125,7 @@ namespace RM.Lib
         {
             if (!loaded)
             {
-                foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "RM.*.dll"))
+                foreach (string file in Directory.GetFiles(Path.GetDirectoryName(typeof(RMSBroker).Assembly.Location), "RM.*.dll"))
                     Assembly.LoadFrom(file);
                 loaded = true;
             }

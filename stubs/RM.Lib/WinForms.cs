@@ -237,7 +237,7 @@ namespace RM.Lib.WinForms
 
         public void Save()
         {
-            ValidateChildren();
+            ValidateChildren(ValidationConstraints.None);
             bindingSource.EndEdit();
             dataServer.SaveRecord((DataSet)bindingSource.DataSource);
         }
