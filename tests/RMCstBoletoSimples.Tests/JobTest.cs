@@ -11,7 +11,7 @@ using RM.Lib.Server;
 
 namespace RM.Cst.BoletoSimples.Tests
 {
-    /// <summary>Each test: empty tables, the parameters of coligada 1 active on a new API replacement.</summary>
+    /// <summary>Each test: empty tables, the parameters of coligada 1 active on a new API replacement; the tables are emptied again at the end.</summary>
     public abstract class JobTest : IDisposable
     {
         protected readonly RMSDBS db = new RMSDBS();
@@ -27,15 +27,21 @@ namespace RM.Cst.BoletoSimples.Tests
             api = new Api(port);
             api.Start();
             apiUrl = string.Format("http://127.0.0.1:{0}/api/v1", port);
-            foreach (string table in new[] { "ZBOLETOSIMPLES", "ZCARTEIRABOLETOSIMPLES", "ZPARAMBOLETOSIMPLES", "FBOLETO", "FCFO", "FCONVENIO", "FCONTA", "GAGENCIA", "GBANCO" })
-                db.QueryExec("DELETE FROM " + table);
+            Clean();
             db.QueryExec(@"INSERT INTO ZPARAMBOLETOSIMPLES (CODCOLIGADA, STATUSINTEGRACAO, AMBIENTE, URL, TOKEN, USACXABOLETO, CODCOLCXA, CODCXA, IDFORMAPAGTO)
                            VALUES (1, 1, 2, :URL, 'token', 0, 1, 'CX01', 3)", apiUrl);
+        }
+
+        private void Clean()
+        {
+            foreach (string table in new[] { "ZBOLETOSIMPLES", "ZCARTEIRABOLETOSIMPLES", "ZPARAMBOLETOSIMPLES", "FBOLETO", "FCFO", "FCONVENIO", "FCONTA", "GAGENCIA", "GBANCO" })
+                db.QueryExec("DELETE FROM " + table);
         }
 
         public void Dispose()
         {
             api.Stop();
+            Clean();
         }
 
         /// <summary>A convênio of coligada 1 on its bank, agency and account (NROCONTA = its id).</summary>
