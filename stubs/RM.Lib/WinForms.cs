@@ -113,14 +113,8 @@ namespace RM.Lib.WinForms
     }
 
     /// <summary>Consulta: edita o último de KeyFields no registro do BindingSource; o primeiro toma a coligada do contexto.</summary>
-    public class RMSLookup : TextBox
+    public class RMSLookup : RMSTextBox
     {
-        public RMSLookup()
-        {
-            Label = new RMSLabel(this);
-        }
-
-        public RMSLabel Label { get; }
         public BindingSource BindingSource { get; set; }
         public string KeyFields { get; set; }
         public string Action { get; set; }
