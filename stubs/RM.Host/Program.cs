@@ -70,7 +70,7 @@ namespace RM.Host
             }
             catch (Exception ex)
             {
-                Console.Error.WriteLine(ex.Message);
+                Console.Error.WriteLine(ex.GetBaseException().Message);
                 return 1;
             }
         }
