@@ -69,7 +69,8 @@ namespace RM.Cst.BoletoSimples.Tests
             Assert.Equal(accounts.OrderBy(a => (string)a["account_number"]).Select(a => (int)a["id"]),
                 db.QuerySelect("", "SELECT ID FROM ZCARTEIRABOLETOSIMPLES ORDER BY IDCONVENIO").Rows.Cast<DataRow>().Select(r => (int)r["ID"]));
 
-            db.QueryExec("UPDATE FCONVENIO SET CEDENTE = 'Nova Razão' WHERE IDCONVENIO = 2");
+            db.QueryExec("UPDATE FCONTA SET CODCOLIGADA = 2 WHERE NROCONTA = '2'");
+            db.QueryExec("UPDATE FCONVENIO SET CEDENTE = 'Nova Razão', CODCOLCONTA = 2 WHERE IDCONVENIO = 2");
             process = Run("CstSincronizaConvenioServer", "1:1", "1:2");
             Assert.Equal(RMSProcessStatus.Success, process.Status);
             Assert.Equal(2, Count("ZCARTEIRABOLETOSIMPLES"));
