@@ -137,21 +137,20 @@ namespace RM.Cst.BoletoSimples.Tests
             Assert.Equal(1, Count("ZCARTEIRABOLETOSIMPLES"));
         }
 
-        /// <summary>Convênio 1 synced, convênio 2 not; boletos 1 and 2 of convênio 1 sent.</summary>
-        private void Remessa(params string[] keys)
+        /// <summary>Convênio 1 synced, convênio 2 not; boletos 1 and 2 of convênio 1, open and not sent.</summary>
+        private void ConvenioSincronizadoEDoisBoletos()
         {
             Convenio(1, "001", "18", "19");
             Convenio(2, "237", "09");
             Run("CstSincronizaConvenioServer", "1:1");
             Boleto(1, 1, "Maria da Silva", "12345678909");
             Boleto(2, 1, "João Souza", "98765432100");
-            Run("CstRemessaBoletoSimplesServer", keys.Length > 0 ? keys : new[] { "1:1", "1:2" });
         }
 
         [Fact]
         public void J4_RemessaEnviaOsBoletosEmAberto()
         {
-            Remessa("1:0");
+            ConvenioSincronizadoEDoisBoletos();
             Boleto(3, 2, "José", "11122233344");
             Boleto(4, 1, "Ana", "55566677788", cnabStatus: 1);
             Boleto(5, 1, "Sem Documento", null);
@@ -186,7 +185,8 @@ namespace RM.Cst.BoletoSimples.Tests
         [Fact]
         public void J5_ConsultaStatusBaixaOPagoECancelaOCancelado()
         {
-            Remessa();
+            ConvenioSincronizadoEDoisBoletos();
+            Run("CstRemessaBoletoSimplesServer", "1:1", "1:2");
             Put("bank_billets/" + BilletId(1) + "/pay");
             Put("bank_billets/" + BilletId(2) + "/cancel");
             RMSFormParamsProc wizard = (RMSFormParamsProc)Activator.CreateInstance(RMSBroker.FindType("CstConsultaStatusBoletoForm"));
@@ -204,7 +204,8 @@ namespace RM.Cst.BoletoSimples.Tests
         [Fact]
         public void J5_ContaCaixaDosParametrosOuDoConvenio()
         {
-            Remessa();
+            ConvenioSincronizadoEDoisBoletos();
+            Run("CstRemessaBoletoSimplesServer", "1:1", "1:2");
             Put("bank_billets/" + BilletId(1) + "/pay");
             db.QueryExec("UPDATE ZPARAMBOLETOSIMPLES SET CODCOLCXA = NULL, CODCXA = NULL");
             RMSProcess process = Run("CstConsultaStatusBoletoServer");
