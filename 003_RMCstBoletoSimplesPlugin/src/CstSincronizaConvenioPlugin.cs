@@ -50,7 +50,7 @@ namespace RM.Cst.BoletoSimples.Plugin
         private void DeleteConvenio(DataRow row)
         {
             DBS.QueryExec("DELETE FROM ZCARTEIRABOLETOSIMPLES WHERE CODCOLIGADA = :P1 AND IDCONVENIO = :P2",
-                new object[] { row["CODCOLIGADA"], row["IDCONVENIO"] });
+                new object[] { row["CODCOLIGADA", DataRowVersion.Original], row["IDCONVENIO", DataRowVersion.Original] });
         }
 
         private int GetID(DataRow row)

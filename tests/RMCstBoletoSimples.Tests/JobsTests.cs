@@ -109,12 +109,12 @@ namespace RM.Cst.BoletoSimples.Tests
             Assert.Empty(Get("bank_billet_accounts"));
         }
 
-        private void SalvaConvenio(int id, string cedente)
+        private void SalvaConvenio(int id, Action<DataRow> change)
         {
             RMSDataServer server = RMSBroker.CreateServer<RMSDataServer>("FinConvenioData");
             DataSet dataSet = server.GetDataSet();
             server.ReadRecord(dataSet, new object[] { 1, id });
-            dataSet.Tables["FCONVENIO"].Rows[0]["CEDENTE"] = cedente;
+            change(dataSet.Tables["FCONVENIO"].Rows[0]);
             server.SaveRecord(dataSet);
         }
 
@@ -122,19 +122,22 @@ namespace RM.Cst.BoletoSimples.Tests
         public void J3_ConvenioSalvoSincronizaPeloPlugin()
         {
             Convenio(1, "001", "18", "19");
-            SalvaConvenio(1, "Empresa Teste");
+            SalvaConvenio(1, row => row["CEDENTE"] = "Empresa Teste");
             JObject account = (JObject)Assert.Single(Get("bank_billet_accounts"));
             Assert.Equal("bb-bs-18-19-7", (string)account["bank_contract_slug"]);
             Assert.Equal((int)account["id"], Value("SELECT ID FROM ZCARTEIRABOLETOSIMPLES WHERE IDCONVENIO = 1"));
 
-            SalvaConvenio(1, "Nova Razão");
+            SalvaConvenio(1, row => row["CEDENTE"] = "Nova Razão");
             Assert.Equal("Nova Razão", (string)Assert.Single(Get("bank_billet_accounts"))["beneficiary_name"]);
             Assert.Equal(1, Count("ZCARTEIRABOLETOSIMPLES"));
 
-            RMSException error = Assert.Throws<RMSException>(() => SalvaConvenio(1, ""));
+            RMSException error = Assert.Throws<RMSException>(() => SalvaConvenio(1, row => row["CEDENTE"] = ""));
             Assert.Equal("Ocorreu erro na sincronização com a Carteira de Cobrança do Boleto Simples." + Environment.NewLine + "beneficiary_name: não pode ficar em branco", error.Message.TrimEnd());
             Assert.Equal("Nova Razão", Value("SELECT CEDENTE FROM FCONVENIO WHERE IDCONVENIO = 1"));
             Assert.Equal(1, Count("ZCARTEIRABOLETOSIMPLES"));
+
+            SalvaConvenio(1, row => row.Delete());
+            Assert.Equal(0, Count("FCONVENIO") + Count("ZCARTEIRABOLETOSIMPLES"));
         }
 
         /// <summary>Convênio 1 synced, convênio 2 not; boletos 1 and 2 of convênio 1, open and not sent.</summary>
