@@ -15,7 +15,7 @@ namespace RM.Cst.BoletoSimples
 
         protected override void DoReadView(DataSet dataSet, object[] filter, object ownerData)
         {
-            dataSet = new CstParamBoletoSimples();
+            DBS.QueryFill(dataSet, "ZPARAMBOLETOSIMPLES", "SELECT * FROM ZPARAMBOLETOSIMPLES (NOLOCK)");
         }
 
         protected override void DoReadRecord(DataSet dataSet, object[] primaryKey, object ownerData)
