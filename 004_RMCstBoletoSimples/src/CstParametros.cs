@@ -29,7 +29,7 @@ namespace RM.Cst.BoletoSimples
                 Status = RMSConvert.ToInt32(dtParams.Rows[0]["STATUSINTEGRACAO"]);
                 CodColContaCxa = RMSConvert.ToInt32(dtParams.Rows[0]["CODCOLCXA"]);
                 ContaCxa = RMSConvert.ToString(dtParams.Rows[0]["CODCXA"]);
-                IdFormaPagto = RMSConvert.ToInt32(dtParams.Rows[0]["IDFORMAPAGTO"]);
+                IdFormaPagto = dtParams.Rows[0].IsNull("IDFORMAPAGTO") ? (int?)null : RMSConvert.ToInt32(dtParams.Rows[0]["IDFORMAPAGTO"]);
                 UsaContaCxaBoleto = RMSConvert.ToBoolean(dtParams.Rows[0]["USACXABOLETO"]);
             }
         }

@@ -205,7 +205,7 @@ namespace RM.Cst.BoletoSimples.Tests
         }
 
         [Fact]
-        public void J5_ContaCaixaDosParametrosOuDoConvenio()
+        public void J5_ContaCaixaDosParametrosOuDoConvenioEMeioDePagamento()
         {
             ConvenioSincronizadoEDoisBoletos();
             Run("CstRemessaBoletoSimplesServer", "1:1", "1:2");
@@ -216,7 +216,11 @@ namespace RM.Cst.BoletoSimples.Tests
             Assert.Contains("Erro na atualização do boleto 1-1: É necessário informar o parâmetro 'Conta Caixa', para integração com Boleto Simples.", process.ServerLog.Text);
             Assert.Equal("0   ", Boleto(1));
 
-            db.QueryExec("UPDATE ZPARAMBOLETOSIMPLES SET USACXABOLETO = 1");
+            db.QueryExec("UPDATE ZPARAMBOLETOSIMPLES SET USACXABOLETO = 1, IDFORMAPAGTO = NULL");
+            Assert.Contains("Erro na atualização do boleto 1-1: É necessário informar o parâmetro 'Meio de Pagamento', para integração com Boleto Simples.", Run("CstConsultaStatusBoletoServer").ServerLog.Text);
+            Assert.Equal("0   ", Boleto(1));
+
+            db.QueryExec("UPDATE ZPARAMBOLETOSIMPLES SET IDFORMAPAGTO = 3");
             Assert.Equal(RMSProcessStatus.Success, Run("CstConsultaStatusBoletoServer").Status);
             Assert.Equal(string.Format("1 {0:yyyy-MM-dd} 150.75 CXCONV", DateTime.Today), Boleto(1));
         }
