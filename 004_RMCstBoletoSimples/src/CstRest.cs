@@ -55,7 +55,7 @@ namespace RM.Cst.BoletoSimples
                     responseText = ReadResponseText(responseStream);
                 }
 
-                if (responseText.Substring(0, responseText.IndexOf('\0')) != string.Empty)
+                if (responseText.TrimEnd('\0') != string.Empty)
                 {
                     if (endPoint == "events")
                         responseText = "{\"evento\":" + responseText + "}";
