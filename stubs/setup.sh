@@ -13,4 +13,4 @@ DROP DATABASE IF EXISTS rmcst;
 DO $$ BEGIN IF NOT EXISTS (SELECT FROM pg_roles WHERE rolname = 'rm') THEN CREATE ROLE rm LOGIN PASSWORD 'rm'; END IF; END $$;
 CREATE DATABASE rmcst OWNER rm;
 SQL
-cat stubs/rm.sql 004_RMCstBoletoSimples/sql/CstBoletoSimples.sql | PGPASSWORD=rm psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U rm rmcst
+cat stubs/rm.sql RMCstBoletoSimples.Server/sql/CstBoletoSimples.sql | PGPASSWORD=rm psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U rm rmcst
