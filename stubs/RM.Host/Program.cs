@@ -1,4 +1,4 @@
-// Stand-in for TOTVS RM's host: plays RM's part, and no more, to start RMCstBoletoSimples' jobs.
+// Stand-in for TOTVS RM's host: plays RM's part, and no more, to start RMCstBoletoSimples' actions, screens and processes.
 //   RM.Host.exe [-c CODCOLIGADA] [-u CODUSUARIO] NAME [ARGS]
 //   an action:             opens its screen
 //   a process:             runs it on the keys CODCOLIGADA:ID given and prints the result

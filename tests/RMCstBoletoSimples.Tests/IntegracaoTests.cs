@@ -12,7 +12,7 @@ using Xunit;
 
 namespace RM.Cst.BoletoSimples.Tests
 {
-    public class JobsTests : JobTest
+    public class IntegracaoTests : IntegracaoTest
     {
         private const string Ressalvas = "O processo foi concluído com ressalvas.";
 
@@ -22,7 +22,7 @@ namespace RM.Cst.BoletoSimples.Tests
         }
 
         [Fact]
-        public void J1_ParametrosCriaAbreEGravaOsParametrosDaColigada()
+        public void ParametrosCriaAbreEGravaOsParametrosDaColigada()
         {
             db.QueryExec("DELETE FROM ZPARAMBOLETOSIMPLES");
             RMSActionMasterView action = (RMSActionMasterView)Activator.CreateInstance(RMSBroker.FindType("CstParBoletoSimplesAction"));
@@ -54,7 +54,7 @@ namespace RM.Cst.BoletoSimples.Tests
         }
 
         [Fact]
-        public void J2_SincronizaCarteiraInsereAtualizaEAvisaErrosDaApi()
+        public void SincronizaCarteiraInsereAtualizaEAvisaErrosDaApi()
         {
             Convenio(1, "001", "18", "19");
             Convenio(2, "237", "09");
@@ -78,7 +78,7 @@ namespace RM.Cst.BoletoSimples.Tests
         }
 
         [Fact]
-        public void J2_SlugDaCarteiraPorBanco()
+        public void SlugDaCarteiraPorBanco()
         {
             var cases = new[]
             {
@@ -119,7 +119,7 @@ namespace RM.Cst.BoletoSimples.Tests
         }
 
         [Fact]
-        public void J3_ConvenioSalvoSincronizaPeloPlugin()
+        public void ConvenioSalvoSincronizaPeloPlugin()
         {
             Convenio(1, "001", "18", "19");
             SalvaConvenio(1, row => row["CEDENTE"] = "Empresa Teste");
@@ -151,7 +151,7 @@ namespace RM.Cst.BoletoSimples.Tests
         }
 
         [Fact]
-        public void J4_RemessaEnviaOsBoletosEmAberto()
+        public void RemessaEnviaOsBoletosEmAberto()
         {
             ConvenioSincronizadoEDoisBoletos();
             Boleto(3, 2, "José", "11122233344");
@@ -186,7 +186,7 @@ namespace RM.Cst.BoletoSimples.Tests
         }
 
         [Fact]
-        public void J5_ConsultaStatusBaixaOPagoECancelaOCancelado()
+        public void ConsultaStatusBaixaOPagoECancelaOCancelado()
         {
             ConvenioSincronizadoEDoisBoletos();
             Run("CstRemessaBoletoSimplesServer", "1:1", "1:2");
@@ -205,7 +205,7 @@ namespace RM.Cst.BoletoSimples.Tests
         }
 
         [Fact]
-        public void J5_ContaCaixaDosParametrosOuDoConvenioEMeioDePagamento()
+        public void ContaCaixaDosParametrosOuDoConvenioEMeioDePagamento()
         {
             ConvenioSincronizadoEDoisBoletos();
             Run("CstRemessaBoletoSimplesServer", "1:1", "1:2");

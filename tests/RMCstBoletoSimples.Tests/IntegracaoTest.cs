@@ -12,13 +12,13 @@ using RM.Lib.Server;
 namespace RM.Cst.BoletoSimples.Tests
 {
     /// <summary>Each test: empty tables, the parameters of coligada 1 active on a new API replacement; the tables are emptied again at the end.</summary>
-    public abstract class JobTest : IDisposable
+    public abstract class IntegracaoTest : IDisposable
     {
         protected readonly RMSDBS db = new RMSDBS();
         protected readonly string apiUrl;
         private readonly Api api;
 
-        protected JobTest()
+        protected IntegracaoTest()
         {
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
