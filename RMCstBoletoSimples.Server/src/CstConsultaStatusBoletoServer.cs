@@ -75,7 +75,7 @@ namespace RM.Cst.BoletoSimples
 
         private void ConsultarStatusBoleto(RMSParamsProc @params, Fin.Lib.FinProcessLog log)
         {
-            DataSet dataSet = rest.RequestJson(null, "GET", "events");
+            DataSet dataSet = rest.RequestJson(null, "GET", CstConst.API_EVENTS);
 
             if (dataSet.Tables.Contains("evento"))
             {
@@ -95,13 +95,13 @@ namespace RM.Cst.BoletoSimples
                             {
                                 if (GetBoleto(RMSConvert.ToInt32(objRow["id"])))
                                 {
-                                    if (objRow["status"].ToString() == "paid")
+                                    if (objRow["status"].ToString() == CstConst.status_boleto_pago)
                                     {
                                         GetContaCaixa();
                                         BaixaBoleto(objRow);
                                         log.AddInformation(string.Format("O boleto {0}-{1} foi atualizado com sucesso. Novo status: 'Baixado'.", codColigada, idBoleto));
                                     }
-                                    else if (objRow["status"].ToString() == "canceled")
+                                    else if (objRow["status"].ToString() == CstConst.status_boleto_cancelado)
                                     {
                                         CancelaBoleto(objRow);
                                         log.AddInformation(string.Format("O boleto {0}-{1} foi atualizado com sucesso. Novo status: 'Cancelado'.", codColigada, idBoleto));

@@ -123,7 +123,7 @@ namespace RM.Cst.BoletoSimples
       rowEnvio["customer_neighborhood"] = row["BAIRRO"];
       bankBillet.Tables[0].Rows.Add(rowEnvio);
 
-      DataSet dsRetorno = rest.RequestJson(bankBillet, "POST", "bank_billets");
+      DataSet dsRetorno = rest.RequestJson(bankBillet, "POST", CstConst.API_BANK_BILLET);
       ValidaRetorno(row, dsRetorno);
     }
 

@@ -57,7 +57,7 @@ namespace RM.Cst.BoletoSimples
 
                 if (responseText.TrimEnd('\0') != string.Empty)
                 {
-                    if (endPoint == "events")
+                    if (endPoint == CstConst.API_EVENTS)
                         responseText = "{\"evento\":" + responseText + "}";
 
                     return ConvertToDataSet(responseText, "TRANSACAO");

@@ -107,7 +107,7 @@ namespace RM.Cst.BoletoSimples
 
         private void AtualizaConvenio(DataRow row, int ID)
         {
-            string endPoint = string.Format("bank_billet_accounts{0}", string.Format("/{0}", ID));
+            string endPoint = string.Format(CstConst.API_BANK_BILLET_ACCOUNT, string.Format("/{0}", ID));
             DataSet dsRetorno = rest.RequestJson(GetDataSet(row), "PUT", endPoint);
             ValidaRetorno(row, dsRetorno);
         }
@@ -119,7 +119,7 @@ namespace RM.Cst.BoletoSimples
 
         private void InsereConvenio(DataRow row)
         {
-            string endPoint = string.Format("bank_billet_accounts{0}", string.Empty);
+            string endPoint = string.Format(CstConst.API_BANK_BILLET_ACCOUNT, string.Empty);
             DataSet dsRetorno = rest.RequestJson(GetDataSet(row), "POST", endPoint);
             ValidaRetorno(row, dsRetorno);
         }

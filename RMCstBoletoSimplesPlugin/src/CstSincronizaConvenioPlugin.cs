@@ -42,7 +42,7 @@ namespace RM.Cst.BoletoSimples.Plugin
 
         private void AtualizaConvenio(DataRow row, int ID)
         {
-            string URLRest = $"bank_billet_accounts{($"/{ID}")}";
+            string URLRest = string.Format(CstConst.API_BANK_BILLET_ACCOUNT, $"/{ID}");
             DataSet dsRetorno = rest.RequestJson(GetDataSet(row), "PUT", URLRest);
             ValidaRetorno(row, dsRetorno);
         }
@@ -63,7 +63,7 @@ namespace RM.Cst.BoletoSimples.Plugin
 
         private void InsereConvenio(DataRow row)
         {
-            string URLRest = $"bank_billet_accounts{string.Empty}";
+            string URLRest = string.Format(CstConst.API_BANK_BILLET_ACCOUNT, string.Empty);
             DataSet dsRetorno = rest.RequestJson(GetDataSet(row), "POST", URLRest);
             ValidaRetorno(row, dsRetorno);
         }
