@@ -10,6 +10,6 @@ namespace RM.Cst.BoletoSimples
     public interface ICstRemessaBoletoSimplesServer : IRMSServer, IDisposable
     {
         [OperationContract]
-        void SincronizarBoleto(List<object[]> listaBoletoss, string codUsuario);
+        void SincronizarBoleto(List<object[]> listaBoletos, string codUsuario);
     }
 }

@@ -136,14 +136,14 @@ namespace RM.Cst.BoletoSimples
       if (dsRetorno.Tables.Contains("TRANSACAO"))
       {
         //grava a transação no banco para poder obter o link do boleto
-        string insert = @"INSERT INTO ZBOLETOSIMPLES (CODCOLIGADA,IDBOLETO,ID,RECCREATEDBY,RECCREATEDON,RECMODIFIEDBY,RECMODIFIEDON)
+        string query = @"INSERT INTO ZBOLETOSIMPLES (CODCOLIGADA,IDBOLETO,ID,RECCREATEDBY,RECCREATEDON,RECMODIFIEDBY,RECMODIFIEDON)
                        VALUES (:P1,:P2,:P3,:CODUSUARIO,$DATE,:CODUSUARIO,$DATE)";
-        DBS.QueryExec(insert, row["CODCOLIGADA"], row["IDBOLETO"], dsRetorno.Tables["TRANSACAO"].Rows[0]["ID"], _codUsuario);
+        DBS.QueryExec(query, row["CODCOLIGADA"], row["IDBOLETO"], dsRetorno.Tables["TRANSACAO"].Rows[0]["ID"], _codUsuario);
 
         //Atualiza o status do boleto para 'Remetido'
-        insert = @"UPDATE FBOLETO SET CNABSTATUS = 1, RECMODIFIEDBY = :CODUSUARIO_S, RECMODIFIEDON = $DATE
+        query = @"UPDATE FBOLETO SET CNABSTATUS = 1, RECMODIFIEDBY = :CODUSUARIO_S, RECMODIFIEDON = $DATE
                  WHERE CODCOLIGADA = :CODCOLIGADA_N AND IDBOLETO = :IDBOLETO_N";
-        DBS.QueryExec(insert, _codUsuario, row["CODCOLIGADA"], row["IDBOLETO"]);
+        DBS.QueryExec(query, _codUsuario, row["CODCOLIGADA"], row["IDBOLETO"]);
       }
 
 

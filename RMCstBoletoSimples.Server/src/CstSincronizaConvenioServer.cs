@@ -86,14 +86,14 @@ namespace RM.Cst.BoletoSimples
                 {
                     try
                     {
-                        int bb_id = RMSConvert.ToInt32(convenio["ID"], -1);
+                        int idCarteira = RMSConvert.ToInt32(convenio["ID"], -1);
 
                         //Sem ID no Boleto Simples, o convênio ainda não está integrado e deve ser inserido
                         //Com ID no Boleto Simples, o convênio já está integrado e deve ser atualizado
-                        if (bb_id == -1)
+                        if (idCarteira == -1)
                             InsereConvenio(convenio);
                         else
-                            AtualizaConvenio(convenio, bb_id);
+                            AtualizaConvenio(convenio, idCarteira);
 
                         log.AddInformation(string.Format("Convênio {0}-{1} sincronizado com sucesso.", convenio["CODCOLIGADA"], convenio["IDCONVENIO"]));
                     }
@@ -126,10 +126,10 @@ namespace RM.Cst.BoletoSimples
 
         private DataSet GetDataSet(DataRow row)
         {
-            BankBilletAccount dt = new BankBilletAccount();
+            BankBilletAccount conta = new BankBilletAccount();
 
-            DataRow newRow = dt.Tables[0].NewRow();
-            newRow["bank_contract_slug"] = GetSLug(row);
+            DataRow newRow = conta.Tables[0].NewRow();
+            newRow["bank_contract_slug"] = GetSlug(row);
             newRow["next_our_number"] = (RMSConvert.ToInt16(row["TIPONOSSONUMERO"]) == 1) ? (int?)RMSConvert.ToInt32(row["SEQNOSSONUMERO"], 1) : null;
             newRow["agency_number"] = row["NUMAGENCIA"];
             newRow["agency_digit"] = row["DIGAG"];
@@ -140,9 +140,9 @@ namespace RM.Cst.BoletoSimples
             newRow["beneficiary_address"] = "...";
             newRow["extra1"] = row["CONVENIO"];
             newRow["extra1_digit"] = row["DIGCONVENIO"];
-            dt.Tables[0].Rows.Add(newRow);
+            conta.Tables[0].Rows.Add(newRow);
 
-            return dt;
+            return conta;
         }
 
         private void ValidaRetorno(DataRow row, DataSet dsRetorno)
@@ -165,7 +165,7 @@ namespace RM.Cst.BoletoSimples
             }
         }
 
-        private string GetSLug(DataRow row)
+        private string GetSlug(DataRow row)
         {
             string slug = string.Empty;
 
@@ -173,18 +173,18 @@ namespace RM.Cst.BoletoSimples
             string carteira = RMSConvert.ToString(row["CARTEIRA"]);
             string tpcarteira = RMSConvert.ToString(row["TIPOCARTEIRA"]);
             int tpCobranca = RMSConvert.ToInt32(row["TIPOCOB"]);
-            int tamanhoNCovenio = RMSConvert.ToString(row["CONVENIO"]).Length;
+            int tamanhoConvenio = RMSConvert.ToString(row["CONVENIO"]).Length;
 
             if (banco == "001")
             {
                 if (carteira == "11")
-                    slug = string.Format("bb-bs-{0}-{1}", carteira, tamanhoNCovenio);
+                    slug = string.Format("bb-bs-{0}-{1}", carteira, tamanhoConvenio);
                 else if (carteira == "17")
                     slug = string.Format("bb-bs-{0}-{1}", carteira, tpcarteira);
                 else if (carteira == "18")
                 {
                     if (tpcarteira == "19")
-                        slug = string.Format("bb-bs-{0}-{1}-{2}", carteira, tpcarteira, tamanhoNCovenio);
+                        slug = string.Format("bb-bs-{0}-{1}-{2}", carteira, tpcarteira, tamanhoConvenio);
                     else
                         slug = string.Format("bb-bs-{0}-{1}", carteira, tpcarteira);
                 }

@@ -72,7 +72,7 @@ namespace RM.Cst.BoletoSimples.Plugin
         {
             BankBilletAccount conta = new BankBilletAccount();
             DataRow rowConta = conta.Tables[0].NewRow();
-            rowConta["bank_contract_slug"] = GetSLug(row);
+            rowConta["bank_contract_slug"] = GetSlug(row);
             rowConta["next_our_number"] = (RMSConvert.ToInt16(row["TIPONOSSONUMERO"]) == 1 ? RMSConvert.ToInt32(row["SEQNOSSONUMERO"], 1) : (int?)null);
             rowConta["agency_number"] = row["NUMAGENCIA"];
             rowConta["agency_digit"] = GetDigAgencia(row);
@@ -119,7 +119,7 @@ namespace RM.Cst.BoletoSimples.Plugin
                 new object[] { row["NUMBANCO"], row["NUMAGENCIA"] });
         }
 
-        private string GetSLug(DataRow row)
+        private string GetSlug(DataRow row)
         {
             string retorno = string.Empty;
             string banco = DBS.QueryValue(string.Empty, "SELECT NUMEROOFICIAL FROM GBANCO (NOLOCK) WHERE NUMBANCO = :NUMBANCO", new object[] { row["NUMBANCO"] }).ToString();

@@ -15,8 +15,8 @@ namespace RM.Cst.BoletoSimples.Plugin
 
         private void IRMSCustomDataServer_DoSaveRecordPost(object sender, DoSaveRecordArgs args)
         {
-            CstSincronizaConvenioPlugin _convenio = new CstSincronizaConvenioPlugin();
-            _convenio.Sincroniza(args.dataSet, args.CodUsuario);
+            CstSincronizaConvenioPlugin convenio = new CstSincronizaConvenioPlugin();
+            convenio.Sincroniza(args.dataSet, args.CodUsuario);
         }
     }
 }
