@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
-using RM.Cst.BoletoSimples;
 using RM.Lib;
 
 namespace RM.Cst.BoletoSimples

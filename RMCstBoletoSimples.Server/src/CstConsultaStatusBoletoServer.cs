@@ -3,6 +3,9 @@ using System.Data;
 using System.Linq;
 using System.ServiceModel;
 using RM.Fin.Lan;
+using RM.Fin.Lan.Boleto;
+using RM.Fin.Lan.Boleto.Cancelamento;
+using RM.Fin.Lib;
 using RM.Lib;
 using RM.Lib.Server;
 
@@ -14,7 +17,7 @@ namespace RM.Cst.BoletoSimples
         private string _codUsuario;
         private CstRest rest = new CstRest();
         private string LogName = "Consulta Status Boleto Simples";
-        private RM.Fin.Lan.Boleto.Cancelamento.FinBoletoCancelamentoOwnerData ownerData = new RM.Fin.Lan.Boleto.Cancelamento.FinBoletoCancelamentoOwnerData();
+        private FinBoletoCancelamentoOwnerData ownerData = new FinBoletoCancelamentoOwnerData();
         private int codColigada = 0;
         private int idBoleto = 0;
         private CstParametros param = null;
@@ -29,15 +32,15 @@ namespace RM.Cst.BoletoSimples
             }
         }
 
-        protected override void DoReadParams(out RM.Lib.RMSParamsProc paramsProc, object ownerData)
+        protected override void DoReadParams(out RMSParamsProc paramsProc, object ownerData)
         {
-            paramsProc = new RM.Lib.RMSParamsProc();
+            paramsProc = new RMSParamsProc();
         }
 
         protected override void DoExecute(RMSParamsProc Params)
         {
             ServerLog.Open(LogName);
-            Fin.Lib.FinProcessLog log = new Fin.Lib.FinProcessLog();
+            FinProcessLog log = new FinProcessLog();
 
             try
             {
@@ -50,12 +53,12 @@ namespace RM.Cst.BoletoSimples
 
                     if (log.WarningCount > 0)
                     {
-                        Status = RM.Lib.RMSProcessStatus.Warning;
+                        Status = RMSProcessStatus.Warning;
                         StatusMessage = "O processo foi concluído com ressalvas.";
                     }
                     else
                     {
-                        Status = RM.Lib.RMSProcessStatus.Success;
+                        Status = RMSProcessStatus.Success;
                         StatusMessage = "O processo foi concluído com sucesso.";
                     }
 
@@ -63,7 +66,7 @@ namespace RM.Cst.BoletoSimples
                 }
                 else
                 {
-                    Status = RM.Lib.RMSProcessStatus.Error;
+                    Status = RMSProcessStatus.Error;
                     StatusMessage = "Integração com Boleto Simples está inativa.";
                 }
             }
@@ -73,7 +76,7 @@ namespace RM.Cst.BoletoSimples
             }
         }
 
-        private void ConsultarStatusBoleto(RMSParamsProc @params, Fin.Lib.FinProcessLog log)
+        private void ConsultarStatusBoleto(RMSParamsProc @params, FinProcessLog log)
         {
             DataSet dataSet = rest.RequestJson(null, "GET", CstConst.API_EVENTS);
 
@@ -138,7 +141,7 @@ namespace RM.Cst.BoletoSimples
         private void BaixaBoleto(DataRow row)
         {
             //Cría lista de parâmetros para baixa do boleto
-            Fin.Lan.Boleto.FinBoletoBaixaManualPar baixaManualPar = new Fin.Lan.Boleto.FinBoletoBaixaManualPar();
+            FinBoletoBaixaManualPar baixaManualPar = new FinBoletoBaixaManualPar();
             baixaManualPar.CodColigada = this.codColigada;
             baixaManualPar.IdBoleto = this.idBoleto;
             baixaManualPar.CodUsuario = this._codUsuario;
@@ -146,7 +149,7 @@ namespace RM.Cst.BoletoSimples
             baixaManualPar.DataSistema = DBS.ServerDate();
             baixaManualPar.CodMoeda = RMSCulture.GetSysCurrencySymbol();
 
-            Fin.Lan.FinLanBaixaFormaPagtoPar formaPagtoPar = new Fin.Lan.FinLanBaixaFormaPagtoPar();
+            FinLanBaixaFormaPagtoPar formaPagtoPar = new FinLanBaixaFormaPagtoPar();
             formaPagtoPar.CodColigada = this.codColigada;
             formaPagtoPar.IdPagto = 1;
             formaPagtoPar.Valor = RMSConvert.ToDecimal(row["paid_amount"]);
@@ -167,13 +170,13 @@ namespace RM.Cst.BoletoSimples
             }
             else
             {
-                formaPagtoPar.IdFormaPagto = RMSConvert.ToInt32((object)param.IdFormaPagto);
+                formaPagtoPar.IdFormaPagto = RMSConvert.ToInt32(param.IdFormaPagto);
             }
 
             baixaManualPar.ListFormasPagamento.Add(formaPagtoPar);
 
             //Cria a lista de parâmetros com a array de parâmetros de baixa
-            ObjectList<RM.Fin.Lan.Boleto.FinBoletoBaixaManualPar> BaixaManList = new ObjectList<RM.Fin.Lan.Boleto.FinBoletoBaixaManualPar>();
+            ObjectList<FinBoletoBaixaManualPar> BaixaManList = new ObjectList<FinBoletoBaixaManualPar>();
             BaixaManList.Add(baixaManualPar);
 
             //Executa a baixa automática do boleto
@@ -183,20 +186,20 @@ namespace RM.Cst.BoletoSimples
         private void CancelaBoleto(DataRow row)
         {
             //Cria os parâmetros para cancelamento
-            Fin.Lan.Boleto.FinBoletoCancelamentoPar cancPar = new Fin.Lan.Boleto.FinBoletoCancelamentoPar();
+            FinBoletoCancelamentoPar cancPar = new FinBoletoCancelamentoPar();
             cancPar.CodColigada = this.codColigada;
             cancPar.CodUsuario = this._codUsuario;
             cancPar.DataSistema = DBS.ServerDate();
             cancPar.BloquearCancelamentoBoletoEducacional = true;
 
             //Cria o agrupamento dos parâmetros, para colocar o mesmo na lista
-            Fin.Lan.Boleto.FinAgrupamentoCancelamentoPar agrupCancPar = new Fin.Lan.Boleto.FinAgrupamentoCancelamentoPar();
+            FinAgrupamentoCancelamentoPar agrupCancPar = new FinAgrupamentoCancelamentoPar();
             agrupCancPar.IdBoleto = this.idBoleto;
             agrupCancPar.CodColigada = this.codColigada;
             cancPar.ListaAgrupamento.Add(agrupCancPar);
 
             //Cria a lista de parâmetros com a array de parâmetros de cancelamento
-            ObjectList<RM.Fin.Lan.Boleto.FinBoletoCancelamentoPar> cancList = new ObjectList<RM.Fin.Lan.Boleto.FinBoletoCancelamentoPar>();
+            ObjectList<FinBoletoCancelamentoPar> cancList = new ObjectList<FinBoletoCancelamentoPar>();
             cancList.Add(cancPar);
 
             //Executa o cancelamento

@@ -98,11 +98,11 @@ namespace RM.Cst.BoletoSimples
             return ds;
         }
 
-        private static string ReadResponseText(System.IO.Stream stream)
+        private static string ReadResponseText(Stream stream)
         {
             string responseText = null;
 
-            using (System.IO.MemoryStream memoryStream = new System.IO.MemoryStream(1024 * 64))
+            using (MemoryStream memoryStream = new MemoryStream(1024 * 64))
             {
                 byte[] buffer = new byte[1024 * 4];
                 int bytesRead;

@@ -3,6 +3,7 @@ using System.Data;
 using System.Linq;
 using System.ServiceModel;
 using System.Text;
+using RM.Fin.Lib;
 using RM.Lib;
 using RM.Lib.Server;
 
@@ -15,15 +16,15 @@ namespace RM.Cst.BoletoSimples
         private string LogName = "Sincroniza Carteira Boleto Simples";
         private string _codUsuario;
 
-        protected override void DoReadParams(out RM.Lib.RMSParamsProc paramsProc, object ownerData)
+        protected override void DoReadParams(out RMSParamsProc paramsProc, object ownerData)
         {
-            paramsProc = new RM.Lib.RMSParamsProc();
+            paramsProc = new RMSParamsProc();
         }
 
         protected override void DoExecute(RMSParamsProc Params)
         {
             ServerLog.Open(LogName);
-            Fin.Lib.FinProcessLog log = new Fin.Lib.FinProcessLog();
+            FinProcessLog log = new FinProcessLog();
 
             try
             {
@@ -35,12 +36,12 @@ namespace RM.Cst.BoletoSimples
 
                     if (log.WarningCount > 0)
                     {
-                        Status = RM.Lib.RMSProcessStatus.Warning;
+                        Status = RMSProcessStatus.Warning;
                         StatusMessage = "O processo foi concluído com ressalvas.";
                     }
                     else
                     {
-                        Status = RM.Lib.RMSProcessStatus.Success;
+                        Status = RMSProcessStatus.Success;
                         StatusMessage = "O processo foi concluído com sucesso.";
                     }
 
@@ -48,7 +49,7 @@ namespace RM.Cst.BoletoSimples
                 }
                 else
                 {
-                    Status = RM.Lib.RMSProcessStatus.Error;
+                    Status = RMSProcessStatus.Error;
                     StatusMessage = "Integração com Boleto Simples está inativa.";
                 }
             }
@@ -58,7 +59,7 @@ namespace RM.Cst.BoletoSimples
             }
         }
 
-        public void Sincroniza(RMSParamsProc paramsProc, Fin.Lib.FinProcessLog log)
+        public void Sincroniza(RMSParamsProc paramsProc, FinProcessLog log)
         {
             _codUsuario = paramsProc.CodUsuario;
 

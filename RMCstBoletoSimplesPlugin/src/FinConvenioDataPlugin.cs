@@ -10,7 +10,7 @@ namespace RM.Cst.BoletoSimples.Plugin
     {
         protected override void AddEvents()
         {
-            base.AddEvent("IRMSCustomDataServer", "DoSaveRecordPost", (Delegate)new DoSaveRecordEventHandle(IRMSCustomDataServer_DoSaveRecordPost));
+            base.AddEvent("IRMSCustomDataServer", "DoSaveRecordPost", new DoSaveRecordEventHandle(IRMSCustomDataServer_DoSaveRecordPost));
         }
 
         private void IRMSCustomDataServer_DoSaveRecordPost(object sender, DoSaveRecordArgs args)
